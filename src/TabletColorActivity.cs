@@ -1,6 +1,5 @@
 using Android.App;
 using Android.Content;
-using Android.Media;
 using Android.OS;
 using Android.Runtime;
 using Android.Text;
@@ -8,7 +7,6 @@ using Android.Views;
 using Android.Widget;
 using System;
 using System.Timers;
-using static Android.Print.PrintAttributes;
 
 namespace Gardatix.Tablet.Service;
 

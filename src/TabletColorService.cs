@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using Android.App;
 using Android.Content;
-using Android.Media;
 using Android.OS;
 using Android.Runtime;
 using Android.Util;

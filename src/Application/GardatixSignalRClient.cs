@@ -30,7 +30,7 @@ public class GardatixSignalRClient
 
         // The id is appended unescaped; for example id "7" gives
         // ".../doorScreenColor?doorScreenId=7".
-        var url = BASE_ADDRESS + "doorScreenColor" + "?doorScreenId=" + _doorScreenId;
+        var url = (Environment.GetEnvironmentVariable("BASE_ADDRESS") ?? BASE_ADDRESS) + "doorScreenColor" + "?doorScreenId=" + _doorScreenId;
         
         _hubConnection = new HubConnectionBuilder()
             .WithUrl(url)

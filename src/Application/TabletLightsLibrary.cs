@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using static Java.Util.Jar.Attributes;
 
 namespace Gardatix.Tablet.Service.Application;
 
