@@ -1,0 +1,79 @@
+using Gardatix.Tablet.Service.Application;
+
+namespace Tablet.Service.Tests;
+
+public class HubTests
+{
+    static string[] Seek(string left, string right) =>
+        new[] { "jnielc: seekstart", $"jnielc: ledseek {left} 15", $"jnielc: ledseek {right} 15", "jnielc: seekstop" };
+
+    [Fact]
+    public void ServiceFollowsTheColoursOfItsDoorScreenOnly()
+    {
+        using var run = new Run();
+        run.StartHub();
+        run.Launch("7");
+        Run.WaitFor(() => run.HubSaid("door screen 7 connected"));
+        var before = run.Device.Length;
+
+        foreach (var line in new[] { "7 red", "7 purple", "7 Red", "8 red", "7 green", "7 blue" })
+            run.Send(line);
+
+        Run.WaitFor(() => run.Device.Length == before + 12);
+        Assert.Equal(Seek("0xb1", "0xa1").Concat(Seek("0xb2", "0xa2")).Concat(Seek("0xb3", "0xa3")), run.Device.Skip(before));
+    }
+
+    [Fact]
+    public async Task SendSetColorReachesEveryClientOfItsDoorScreenWhenConnected()
+    {
+        using var run = new Run();
+        run.StartHub();
+        var lights = new TabletLightsLibrary();
+        var sender = new GardatixSignalRClient(lights, "7");
+        var other = new GardatixSignalRClient(lights, "7");
+        await sender.StartAsync();
+        await other.StartAsync();
+
+        new GardatixSignalRClient(lights, "7").SendSetColor("green");
+        sender.SendSetColor("red");
+
+        Run.WaitFor(() => run.Device.Count(l => l == "jnielc: ledseek 0xb1 15") == 2);
+        Assert.DoesNotContain("jnielc: ledseek 0xb2 15", run.Device);
+        sender.Stop();
+        other.Stop();
+    }
+
+    [Fact]
+    public async Task StartAsyncLogsSuccessOnceConnectedAndAnErrorWithNoServer()
+    {
+        using var run = new Run();
+        var client = new GardatixSignalRClient(new TabletLightsLibrary(), "7");
+
+        await client.StartAsync();
+        Assert.Contains("SignalR start error", run.Log);
+        Assert.DoesNotContain("SignalR start success", run.Log);
+
+        run.StartHub();
+        await client.StartAsync();
+        Assert.Contains("SignalR start success", run.Log);
+        Run.WaitFor(() => run.HubSaid("door screen 7 connected"));
+        client.Stop();
+    }
+
+    [Fact]
+    public async Task ClientReconnectsByItselfAfterTheServerComesBack()
+    {
+        using var run = new Run();
+        run.StartHub();
+        var client = new GardatixSignalRClient(new TabletLightsLibrary(), "7");
+        await client.StartAsync();
+
+        run.StopHub();
+        run.StartHub();
+        Run.WaitFor(() => run.HubSaid("door screen 7 connected"));
+        run.Send("7 red");
+
+        Run.WaitFor(() => run.Device.Contains("jnielc: ledseek 0xa1 15"));
+        client.Stop();
+    }
+}
