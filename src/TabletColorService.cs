@@ -42,8 +42,8 @@ public class TabletColorService : Android.App.Service
         // Under Sticky restart the system may redeliver a null intent, which would throw here.
         var doorScreenId = intent.GetStringExtra("doorScreenId");
 
-        // Each start command builds another client; earlier clients are not stopped and stay
-        // connected.
+        // Each start command builds another client; the earlier one is stopped first.
+        _gardatixSignalRClient?.Stop();
         _gardatixSignalRClient = new GardatixSignalRClient(_lightsLibrary, doorScreenId);
 
         _gardatixSignalRClient.Start();

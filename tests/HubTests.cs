@@ -76,4 +76,23 @@ public class HubTests
         Run.WaitFor(() => run.Device.Contains("jnielc: ledseek 0xa1 15"));
         client.Stop();
     }
+
+    [Fact]
+    public void StopEndsTheHubConnectionForGood()
+    {
+        using var run = new Run();
+        run.StartHub();
+        var activity = run.Launch("7");
+        Run.WaitFor(() => run.HubSaid("door screen 7 connected"));
+        activity.PerformPause();
+        activity.PerformStart();
+        Run.WaitFor(() => run.HubCount("door screen 7 connected") == 2);
+
+        Run.StopButton(activity).PerformClick();
+        Thread.Sleep(5500);
+        run.Send("7 red");
+        Thread.Sleep(1500);
+
+        Assert.DoesNotContain("jnielc: ledseek 0xb1 15", run.Device);
+    }
 }

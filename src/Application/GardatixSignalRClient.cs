@@ -144,10 +144,11 @@ public class GardatixSignalRClient
            
         });
 
-        // Closed fires only after automatic reconnect gives up or after a stop, so a Stop call
-        // also leads to a restart here.
+        // Closed fires after automatic reconnect gives up (with an error) or after a stop (without
+        // one); only the first restarts here.
         _hubConnection.Closed += async (error) =>
         {
+            if (error == null) return;
             // Waits 0 to 4 whole seconds; Next's upper bound is exclusive.
             await Task.Delay(new Random().Next(0, 5) * 1000);
             await _hubConnection.StartAsync();
