@@ -45,7 +45,7 @@ public class Activity : Context
     /// </summary>
     public void SetContentView(int layoutResID)
     {
-        var resource = GetType().Assembly.GetType(GetType().Namespace + ".Resource+Layout")!.DeclaringType!;
+        var resource = GetType().Assembly.GetType(GetType().Namespace + ".Resource")!;
         var name = resource.GetNestedType("Layout")!.GetFields().First(f => (int)f.GetValue(null)! == layoutResID).Name;
         XNamespace android = "http://schemas.android.com/apk/res/android";
         var layout = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "layout", name + ".xml"));
