@@ -47,6 +47,7 @@ public class Activity : Context
     {
         var resource = GetType().Assembly.GetType(GetType().Namespace + ".Resource")!;
         var name = resource.GetNestedType("Layout")!.GetFields().First(f => (int)f.GetValue(null)! == layoutResID).Name;
+        var ids = resource.GetNestedType("Id")!;
         XNamespace android = "http://schemas.android.com/apk/res/android";
         var layout = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "layout", name + ".xml"));
         foreach (var element in layout.Descendants())
@@ -55,7 +56,7 @@ public class Activity : Context
             if (id == null)
                 continue;
             var view = (View)Activator.CreateInstance(typeof(View).Assembly.GetType("Android.Widget." + element.Name.LocalName)!)!;
-            views[(int)resource.GetNestedType("Id")!.GetField(id[(id.IndexOf('/') + 1)..])!.GetValue(null)!] = view;
+            views[(int)ids.GetField(id[(id.IndexOf('/') + 1)..])!.GetValue(null)!] = view;
         }
     }
 
