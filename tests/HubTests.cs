@@ -4,9 +4,6 @@ namespace Tablet.Service.Tests;
 
 public class HubTests
 {
-    static string[] Seek(string left, string right) =>
-        new[] { "jnielc: seekstart", $"jnielc: ledseek {left} 15", $"jnielc: ledseek {right} 15", "jnielc: seekstop" };
-
     [Fact]
     public void ServiceFollowsTheColoursOfItsDoorScreenOnly()
     {
@@ -20,7 +17,7 @@ public class HubTests
             run.Send(line);
 
         Run.WaitFor(() => run.Device.Length == before + 12);
-        Assert.Equal(Seek("0xb1", "0xa1").Concat(Seek("0xb2", "0xa2")).Concat(Seek("0xb3", "0xa3")), run.Device.Skip(before));
+        Assert.Equal(Run.Seek("0xb1", "0xa1").Concat(Run.Seek("0xb2", "0xa2")).Concat(Run.Seek("0xb3", "0xa3")), run.Device.Skip(before));
     }
 
     [Fact]

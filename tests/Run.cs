@@ -43,6 +43,10 @@ public sealed class Run : IDisposable
 
     public string Log => log.ToString();
 
+    /// <summary>What the LED stand-in reports for one colour: left code, then right, inside seekstart/seekstop.</summary>
+    public static string[] Seek(string left, string right) =>
+        new[] { "jnielc: seekstart", $"jnielc: ledseek {left} 15", $"jnielc: ledseek {right} 15", "jnielc: seekstop" };
+
     public TabletColorActivity Launch(string? savedId = null)
     {
         var activity = new TabletColorActivity();

@@ -6,10 +6,7 @@ namespace Tablet.Service.Tests;
 public class ScreenTests
 {
     static readonly string[] FirstStart =
-    {
-        "jnielc: seekstart", "jnielc: ledoff", "jnielc: seekstop",
-        "jnielc: seekstart", "jnielc: ledseek 0xb3 15", "jnielc: ledseek 0xa3 15", "jnielc: seekstop",
-    };
+        new[] { "jnielc: seekstart", "jnielc: ledoff", "jnielc: seekstop" }.Concat(Run.Seek("0xb3", "0xa3")).ToArray();
 
     [Fact]
     public void ScreenOpensFromItsLayoutShowingTheSavedId()
@@ -82,10 +79,6 @@ public class ScreenTests
         lights.SeekRed();
         lights.SeekGreen();
 
-        Assert.Equal(new[]
-        {
-            "jnielc: seekstart", "jnielc: ledseek 0xb1 15", "jnielc: ledseek 0xa1 15", "jnielc: seekstop",
-            "jnielc: seekstart", "jnielc: ledseek 0xb2 15", "jnielc: ledseek 0xa2 15", "jnielc: seekstop",
-        }, run.Device);
+        Assert.Equal(Run.Seek("0xb1", "0xa1").Concat(Run.Seek("0xb2", "0xa2")), run.Device);
     }
 }
