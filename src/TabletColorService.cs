@@ -39,8 +39,9 @@ public class TabletColorService : Android.App.Service
         // client.
         _lightsLibrary = new TabletLightsLibrary();
 
-        // Under Sticky restart the system may redeliver a null intent, which would throw here.
-        var doorScreenId = intent.GetStringExtra("doorScreenId");
+        // Under Sticky restart the system may redeliver a null intent; the id the screen saved is
+        // used then.
+        var doorScreenId = intent?.GetStringExtra("doorScreenId") ?? ApplicationContext.GetSharedPreferences("local", 0).GetString("doorScreenId", string.Empty);
 
         // Each start command builds another client; the earlier one is stopped first.
         _gardatixSignalRClient?.Stop();
@@ -48,7 +49,7 @@ public class TabletColorService : Android.App.Service
 
         _gardatixSignalRClient.Start();
 
-        Log.Debug(TAG, $"OnStartCommand called at {startTime}, flags={flags}, startid={startId}");
+        Log.Debug(TAG, $"OnStartCommand called at {DateTime.UtcNow}, flags={flags}, startid={startId}");
         // Timer and initial colour are set only on the first start; later commands just log
         // uptime.
         if (isStarted)

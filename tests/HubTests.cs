@@ -1,3 +1,5 @@
+using Android.App;
+using Gardatix.Tablet.Service;
 using Gardatix.Tablet.Service.Application;
 
 namespace Tablet.Service.Tests;
@@ -91,5 +93,20 @@ public class HubTests
         Thread.Sleep(1500);
 
         Assert.DoesNotContain("jnielc: ledseek 0xb1 15", run.Device);
+    }
+
+    [Fact]
+    public void ServiceRecreatedWithoutAnIntentConnectsForTheSavedId()
+    {
+        using var run = new Run();
+        Run.StopButton(run.Launch("9")).PerformClick();
+        run.StartHub();
+        var service = new TabletColorService();
+
+        service.OnCreate();
+        Assert.Equal(StartCommandResult.Sticky, service.OnStartCommand(null!, 0, 1));
+
+        Run.WaitFor(() => run.HubSaid("door screen 9 connected"));
+        service.OnDestroy();
     }
 }
