@@ -93,6 +93,36 @@ public class HubTests
         Thread.Sleep(1500);
 
         Assert.DoesNotContain("jnielc: ledseek 0xb1 15", run.Device);
+
+        // Stopped while still connecting, then while reconnecting to a server that went away.
+        Run.StartButton(activity).PerformClick();
+        Run.StopButton(activity).PerformClick();
+        Thread.Sleep(1000);
+        var connects = run.HubCount("door screen 7 connected");
+        Run.StartButton(activity).PerformClick();
+        Run.WaitFor(() => run.HubCount("door screen 7 connected") == connects + 1);
+        run.StopHub();
+        Thread.Sleep(1000);
+        Run.StopButton(activity).PerformClick();
+        run.StartHub();
+        Thread.Sleep(6000);
+        run.Send("7 red");
+        Thread.Sleep(1500);
+
+        Assert.DoesNotContain("jnielc: ledseek 0xb1 15", run.Device);
+    }
+
+    [Fact]
+    public void ServiceStartedBeforeTheServerConnectsOnceItIsUp()
+    {
+        using var run = new Run();
+        run.Launch("7");
+        Run.WaitFor(() => run.Log.Contains("SignalR start error"));
+        Assert.DoesNotContain("SignalR start success", run.Log);
+
+        run.StartHub();
+
+        Run.WaitFor(() => run.HubSaid("door screen 7 connected"));
     }
 
     [Fact]

@@ -21,6 +21,7 @@ public class GardatixSignalRClient
     private string _doorScreenId;
     private HubConnection _hubConnection;
     private TabletLightsLibrary _lightsLibrary;
+    private bool _stopped;
 
     public GardatixSignalRClient(TabletLightsLibrary lightsLibrary, string doorScreenId)
     {
@@ -40,22 +41,24 @@ public class GardatixSignalRClient
         Configure();
     }
 
-    public void Start()
+    public async void Start()
     {
-        // Only an idle connection may start; Connecting or Reconnecting states are left alone.
-        if(_hubConnection.State == HubConnectionState.Disconnected)
+        // Only an idle connection of a client not stopped may start; Connecting or Reconnecting
+        // states are left alone.
+        if(!_stopped && _hubConnection.State == HubConnectionState.Disconnected)
         {
             try
             {
-                // Not awaited, so the success log means the start began, and connection failures
-                // surface in the task rather than the catch.
-                _hubConnection.StartAsync();
+                await _hubConnection.StartAsync();
 
                 Log.Debug(TAG, $"SignalR start success, at {DateTime.UtcNow}");
             }
             catch (Exception ex)
             {
                 Log.Debug(TAG, $"SignalR start error, at {DateTime.UtcNow}. {ex.Message}");
+                // Closed does not fire after a failed start, so the start is tried again here.
+                await Task.Delay(5000);
+                Start();
             }
         }
     }
@@ -82,13 +85,15 @@ public class GardatixSignalRClient
 
     public void Stop()
     {
-        // A connection still Connecting or Reconnecting is not stopped by this call.
-        if (_hubConnection.State == HubConnectionState.Connected)
+        _stopped = true;
+        // A connection still Connecting or Reconnecting is stopped too.
+        if (_hubConnection.State != HubConnectionState.Disconnected)
         {
             try
             {
-                // Not awaited; the log records the request, not completion.
-                _hubConnection.StopAsync();
+                // Not awaited; the log records the request, not completion. Disposing stops the
+                // connection and frees it.
+                _hubConnection.DisposeAsync();
 
                 Log.Debug(TAG, $"SignalR stop success, at {DateTime.UtcNow}");
             }
@@ -151,7 +156,7 @@ public class GardatixSignalRClient
             if (error == null) return;
             // Waits 0 to 4 whole seconds; Next's upper bound is exclusive.
             await Task.Delay(new Random().Next(0, 5) * 1000);
-            await _hubConnection.StartAsync();
+            Start();
         };
     }
 
