@@ -16,7 +16,7 @@ public class TabletLightsLibrary
     /// Codes come in pairs per colour, an A-prefixed value for the right side and B for the left.
     /// </summary>
     private static int seek_red_left = 0xB1;
-    private static int seek_green_rigth = 0xA2;
+    private static int seek_green_right = 0xA2;
     private static int seek_green_left = 0xB2;
     private static int seek_blue_right = 0xA3;
     private static int seek_blue_left = 0xB3;
@@ -65,7 +65,7 @@ public class TabletLightsLibrary
     {
         SeekStart();
         LedSeek(seek_green_left, 15);
-        LedSeek(seek_green_rigth, 15);
+        LedSeek(seek_green_right, 15);
         SeekStop();
     }
 }
