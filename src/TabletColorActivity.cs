@@ -100,8 +100,8 @@ public class TabletColorActivity : Activity
 
     private string GetLocalValue(string key)
     {
-        // Mode 0 is private; reads and writes share the "local" file.
-        var sharedPref = Application.ApplicationContext.GetSharedPreferences("local", 0);
+        // Reads and writes share the "local" file.
+        var sharedPref = Application.ApplicationContext.GetSharedPreferences("local", FileCreationMode.Private);
 
         var value = sharedPref.GetString(key, string.Empty);
         return value;
@@ -109,7 +109,7 @@ public class TabletColorActivity : Activity
 
     private void SetLocalValue(string key, string value)
     {
-        var sharedPref = Application.ApplicationContext.GetSharedPreferences("local", 0);
+        var sharedPref = Application.ApplicationContext.GetSharedPreferences("local", FileCreationMode.Private);
 
         var editor = sharedPref.Edit();
 

@@ -41,7 +41,7 @@ public class TabletColorService : Android.App.Service
 
         // Under Sticky restart the system may redeliver a null intent; the id the screen saved is
         // used then.
-        var doorScreenId = intent?.GetStringExtra("doorScreenId") ?? ApplicationContext.GetSharedPreferences("local", 0).GetString("doorScreenId", string.Empty);
+        var doorScreenId = intent?.GetStringExtra("doorScreenId") ?? ApplicationContext.GetSharedPreferences("local", FileCreationMode.Private).GetString("doorScreenId", string.Empty);
 
         // Each start command builds another client; the earlier one is stopped first.
         _gardatixSignalRClient?.Stop();

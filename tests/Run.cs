@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
+using Android.Content;
 using Android.Widget;
 using Gardatix.Tablet.Service;
 
@@ -51,7 +52,7 @@ public sealed class Run : IDisposable
     {
         var activity = new TabletColorActivity();
         if (savedId != null)
-            activity.GetSharedPreferences("local", 0).Edit().PutString("doorScreenId", savedId).Commit();
+            activity.GetSharedPreferences("local", FileCreationMode.Private).Edit().PutString("doorScreenId", savedId).Commit();
         activity.PerformCreate(null);
         activity.PerformStart();
         activities.Add(activity);

@@ -1,3 +1,4 @@
+using Android.Content;
 using Gardatix.Tablet.Service;
 using Gardatix.Tablet.Service.Application;
 
@@ -28,7 +29,7 @@ public class ScreenTests
 
         Run.Edit(activity).Text = "42";
 
-        Assert.Equal("42", activity.GetSharedPreferences("local", 0).GetString("doorScreenId", null));
+        Assert.Equal("42", activity.GetSharedPreferences("local", FileCreationMode.Private).GetString("doorScreenId", null));
         Assert.Equal("42", Run.Edit(run.Launch()).Text);
     }
 

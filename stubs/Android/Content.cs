@@ -31,8 +31,13 @@ public class Context
         return true;
     }
 
-    public ISharedPreferences GetSharedPreferences(string name, int mode) =>
+    public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) =>
         new SharedPreferences(Path.Combine(AppContext.BaseDirectory, "shared_prefs", name));
+}
+
+public enum FileCreationMode
+{
+    Private = 0,
 }
 
 public class Intent(Context packageContext, Type type)
