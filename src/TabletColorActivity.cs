@@ -103,8 +103,7 @@ public class TabletColorActivity : Activity
         // Reads and writes share the "local" file.
         var sharedPref = Application.ApplicationContext.GetSharedPreferences("local", FileCreationMode.Private);
 
-        var value = sharedPref.GetString(key, string.Empty);
-        return value;
+        return sharedPref.GetString(key, string.Empty);
     }
 
     private void SetLocalValue(string key, string value)

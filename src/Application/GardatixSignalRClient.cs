@@ -112,7 +112,7 @@ public class GardatixSignalRClient
             {
                 // Fire-and-forget; only synchronous throws reach the catch, and nothing is sent
                 // unless connected.
-                _hubConnection.SendAsync("SetNewColor", _doorScreenId.ToString(), color);
+                _hubConnection.SendAsync("SetNewColor", _doorScreenId, color);
 
                 Log.Debug(TAG, $"Send request to set new color to {color}, at {DateTime.UtcNow}");
             }
