@@ -43,23 +43,17 @@ public class GardatixSignalRClient
 
     public async void Start()
     {
-        // Only an idle connection of a client not stopped may start; Connecting or Reconnecting
-        // states are left alone.
-        if(!_stopped && _hubConnection.State == HubConnectionState.Disconnected)
-        {
-            try
-            {
-                await _hubConnection.StartAsync();
+        // A stopped client does not start again.
+        if (_stopped) return;
 
-                Log.Debug(TAG, $"SignalR start success, at {DateTime.UtcNow}");
-            }
-            catch (Exception ex)
-            {
-                Log.Debug(TAG, $"SignalR start error, at {DateTime.UtcNow}. {ex.Message}");
-                // Closed does not fire after a failed start, so the start is tried again here.
-                await Task.Delay(5000);
-                Start();
-            }
+        await StartAsync();
+
+        // Closed does not fire after a failed start, so a start that left the connection idle is
+        // tried again until Stop.
+        if (_hubConnection.State == HubConnectionState.Disconnected)
+        {
+            await Task.Delay(5000);
+            Start();
         }
     }
 
